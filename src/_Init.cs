@@ -53,10 +53,11 @@ namespace AppServerClient{
                 }
                 catch (System.ServiceModel.CommunicationException ex)
                 {
-                    // Retry policy: AS_ApplyUpdates, AS_GetRecords and EjecutarSQL reconnect and
-                    // retry once on both communication loss and timeout. AS_DataRequest,
+                    // Retry policy: AS_GetRecords reconnects and retries once on both communication
+                    // loss and timeout. AS_ApplyUpdates, EjecutarSQL, AS_DataRequest,
                     // AS_GetProviderNames, AS_GetParams and AS_RowRequest retry only on
-                    // communication loss. AS_Execute, Generic and the remaining calls never retry.
+                    // communication loss, as a timed-out write may already have been applied.
+                    // AS_Execute, Generic and the remaining calls never retry.
                     // The retry sits inside the catch block, so a second failure escapes without
                     // being wrapped by these handlers.
                     this.InicializaServer();
@@ -65,9 +66,7 @@ namespace AppServerClient{
                 }
                 catch (TimeoutException ex)
                 {
-                    this.InicializaServer();
-                    object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                    return (result == null ? DBNull.Value : result);
+                    throw new COMException(ex.GetType().FullName + Message);
                 }   
                 catch(Exception ex)
                 {    
@@ -294,8 +293,12 @@ namespace AppServerClient{
                 g_valueB    = valueB;
 
 
-                // This replaces com with a fresh channel built from the two values. Nothing else
-                // is done to the previous channel here.
+                // This replaces com with a fresh channel built from the two values. The previous
+                // channel, often faulted by then, is aborted first.
+                if (com != null)
+                {
+                    ((System.ServiceModel.IClientChannel)com).Abort();
+                }
                 com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
             }
 
@@ -549,17 +552,9 @@ namespace AppServerClient{
                 }
                 catch(TimeoutException ex)
                 {
-
-                    // Same as the communication-loss path: log in again, then send the SQL once
-                    // more.
-                    this.InicializaServer();
-
-                    object[] arrData_IN     = (object[])pDataIN;
-                    object[] arrData_OUT;                
-                    int      intReturn      = com.EjecutarSQL(arrData_IN, out arrData_OUT, out pStError);
-
-                    pDataOUT                = arrData_OUT;
-                    return intReturn;                    
+                    // Unlike the communication-loss path, the SQL is not sent again: the server
+                    // may already have run it.
+                    throw new COMException(ex.GetType().FullName + "  " + Message);
                 }
                 catch(Exception ex)
                 {    

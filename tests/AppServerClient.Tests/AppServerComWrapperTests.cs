@@ -153,19 +153,27 @@ namespace AppServerClient.Tests{
             {
                 AppServerComWrapper com = Conectado();
                 Reabrir();
-                object salida;
-                string error;
-                Assert.Equal(0, com.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
-                Assert.Equal(new object[] { "SELECT 1" }, (object[])salida);
-
-                Reabrir();
                 object propietario = null;
                 object parametros = "p";
                 int registros;
                 Assert.Equal("Empleados|SELECT|p", ((Midas.IAppServer)com).AS_GetRecords("Empleados", -1, out registros, 0, "SELECT", ref parametros, ref propietario));
 
+                // Mono reports the lost session as a timeout, after which writes are not sent again.
                 Reabrir();
-                COMException ex = Assert.Throws<COMException>(() => com.Generic(new object[] { "g" }, out salida));
+                int errores;
+                COMException ex = Assert.Throws<COMException>(() => ((Midas.IAppServer)com).AS_ApplyUpdates("Empleados", new byte[] { 1 }, 0, out errores, ref propietario));
+                Assert.Equal("System.TimeoutException" + Inactividad, ex.Message);
+
+                Conectado();
+                Reabrir();
+                object salida;
+                string error;
+                ex = Assert.Throws<COMException>(() => com.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
+                Assert.Equal("System.TimeoutException  " + Inactividad, ex.Message);
+
+                Conectado();
+                Reabrir();
+                ex = Assert.Throws<COMException>(() => com.Generic(new object[] { "g" }, out salida));
                 Assert.Equal("System.TimeoutException" + Inactividad, ex.Message);
             }
 

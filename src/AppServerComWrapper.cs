@@ -28,14 +28,14 @@ namespace AppServerClient{
             ServiceReference.IAppServerService com;
 
             /// <summary>
-            /// g_data_in, g_valueA and g_valueB hold what InicializaServer needs to rebuild the
+            /// g_data_in, g_host and g_port hold what InicializaServer needs to rebuild the
             /// session. g_data_out and g_Txterror only receive the results of that replayed login.
             /// </summary>
             object                  g_data_in   = null;
             object                  g_data_out  = null;
             string                  g_Txterror  = "";                     
-            string                  g_valueA    = "";
-            string                  g_valueB    = "";
+            string                  g_host      = "";
+            string                  g_port      = "";
 
 
             public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -276,7 +276,7 @@ namespace AppServerClient{
                 // The channel is rebuilt from the last endpoint values passed to Set_Appserver,
                 // and then the last login payload is sent again. This puts the new session back in
                 // the logged-in state before the caller's request is retried.
-                Set_Appserver(g_valueA, g_valueB);
+                Set_Appserver(g_host, g_port);
                 // A result of 1 is taken as a refused login and raised with the server's error
                 // text. When the login itself fails on communication or timeout, ProgramLogin
                 // returns 0, so no exception is raised here and the retry that follows reports its
@@ -287,10 +287,10 @@ namespace AppServerClient{
                 }
             }
           
-            public void Set_Appserver(string valueA, string valueB)
+            public void Set_Appserver(string host, string port)
             {
-                g_valueA    = valueA;
-                g_valueB    = valueB;
+                g_host      = host;
+                g_port      = port;
 
 
                 // This replaces com with a fresh channel built from the two values. The previous
@@ -299,7 +299,7 @@ namespace AppServerClient{
                 {
                     ((System.ServiceModel.IClientChannel)com).Abort();
                 }
-                com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
+                com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(host, port).Channel;
             }
 
             void OnChannelFaulted(object sender, EventArgs e)
@@ -592,10 +592,10 @@ namespace AppServerClient{
         public interface IAppServerComWrapper
         {    
             /// <summary>
-            /// valueA and valueB are passed unchanged to the channel builder and kept for
+            /// host and port are passed unchanged to the channel builder and kept for
             /// reconnects.
             /// </summary>
-            void Set_Appserver(string valueA, string valueB);
+            void Set_Appserver(string host, string port);
             int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
             int Generic(object pDataIN, out object pDataOUT);
             DateTime BuscarFechaServidor();

@@ -86,7 +86,7 @@ namespace AppServerClient{
                 object[] NuevosParams;
                 // An array is passed through unchanged. Any other scalar value is wrapped as a
                 // one-element array, for example 5 is sent as { 5 }.
-                if (Params is object[] && !(Params is DBNull))
+                if (Params is object[])
                 {
                     NuevosParams = (object[])Params;                                
                 }
@@ -283,7 +283,7 @@ namespace AppServerClient{
                 // own error.
                 if(ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 {
-                   throw new COMException(Convert.ToString(g_Txterror));
+                   throw new COMException(g_Txterror);
                 }
             }
           
@@ -395,8 +395,7 @@ namespace AppServerClient{
             {          
                 try
                 {
-                    System.DateTime FechaServidor = com.BuscarFechaServidor();  
-                    return FechaServidor;                                  
+                    return com.BuscarFechaServidor();
                 }
                 catch(System.ServiceModel.FaultException ex)
                 {    
@@ -448,9 +447,8 @@ namespace AppServerClient{
                 {
                     // The cast is inside the try block, so a non-array argument surfaces as a
                     // COMException built from InvalidCastException.
-                    object[] arrEnvio   = (object[])pArrPrograma;
                     object[] arrRetorno;
-                    com.BuscarPathProgramaArreglo(arrEnvio, pStParams, pStTipUsua, pStCodUsua, out arrRetorno);                       
+                    com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrRetorno);                       
                     pDataOUT =  arrRetorno;                 
                 }
                 catch(System.ServiceModel.FaultException ex)
@@ -475,9 +473,7 @@ namespace AppServerClient{
             {            
                 try
                 {
-                    object[] arrEnvio   = (object[])pDataIN;                
-                    int      intReturn  = com.GenerarRMT(arrEnvio );                       
-                    return intReturn;                  
+                    return com.GenerarRMT((object[])pDataIN);
                 }
                 catch(System.ServiceModel.FaultException ex)
                 {    
@@ -501,8 +497,7 @@ namespace AppServerClient{
             {            
                 try
                 {
-                    object[] arrEnvio   = (object[])pDataIN;
-                    com.AsignaEmpresa(arrEnvio );
+                    com.AsignaEmpresa((object[])pDataIN);
                 }
                 catch(System.ServiceModel.FaultException ex)
                 {    
